@@ -57,15 +57,17 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                         url = GetIPv4Address().ToString();
                     }                    
                 }                
-                // The loop always makes five checks, because success does not end it early. It
-                // only sleeps after a failed check, so the wait is at most 50 seconds. The browser
-                // opens whether or not the service ever answered.
+                // The loop makes at most five checks and ends at the first success. It only sleeps
+                // after a failed check, so the wait is at most 50 seconds. The browser opens whether
+                // or not the service ever answered.
                 for (int retryCount = 0; retryCount < 5; retryCount++)
                 {
                     if (!CheckWcfServiceRunning())
                         System.Threading.Thread.Sleep(10000);
+                    else
+                        break;
                 }
-                System.Diagnostics.Process.Start(string.Format("https://{0}:{1}/{2}", url.ToString(), m_Settings.ConsolePort.ToString(), "DIS"));
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", url.ToString(), m_Settings.ConsolePort.ToString(), "DIS")) { UseShellExecute = true });
                 
             }
             catch (System.Exception)
