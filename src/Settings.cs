@@ -24,7 +24,6 @@ namespace Torritix.Services.PHome.Setting
         /// </summary>
         public string LastStartupTime
         {
-            get { return m_Configuration.AppSettings.Settings["LastStartupTime"].Value; }
             set
             {
                 m_Configuration.AppSettings.Settings["LastStartupTime"].Value = value;

@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Torritix.Services.Ph.Ome.PhomeLauncher;
 using Xunit;
 
 namespace Torritix.Services.Ph.Ome.PhomeLauncher.Tests
