@@ -30,7 +30,7 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
         }
         private static void Main(string[] args)
         {
-            // Any failure here is swallowed, and then no browser window opens.
+            // Any failure here is written to the error output, and then no browser window opens.
             try
             {
                 m_Settings = Settings.GetInstance();
@@ -70,8 +70,9 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", url.ToString(), m_Settings.ConsolePort.ToString(), "DIS")) { UseShellExecute = true });
                 
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                Console.Error.WriteLine(ex);
             }
         }
 
