@@ -12,7 +12,7 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
 
         public static IPAddress GetIPv4Address()
         {
-            IPAddress hostIPv4_ = IPAddress.Parse("127.0.0.1");
+            IPAddress hostIPv4 = IPAddress.Parse("127.0.0.1");
             // An empty name resolves the local machine's addresses. If none of them is IPv4, the
             // loopback address is returned.
             IPAddress[] hostIPAddresses = Dns.GetHostAddresses("");
@@ -22,11 +22,11 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                 if (hostIPAddress.AddressFamily == AddressFamily.InterNetwork)
                 {
                     //We want only IPv4 Address.
-                    hostIPv4_ = hostIPAddress;
+                    hostIPv4 = hostIPAddress;
                     break;
                 }
             }
-            return hostIPv4_;
+            return hostIPv4;
         }
         private static void Main(string[] args)
         {
@@ -37,24 +37,24 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                 // The start time is set before any lookup, so it is recorded even if the launch
                 // later fails.
                 m_Settings.LastStartupTime = System.DateTime.Now.ToString();
-                string url = string.Empty;
+                string hostName = string.Empty;
                 try
                 {
                     // If the name lookup fails, the next fallback is a reverse lookup of the first
                     // IPv4 address. The last fallback is the address text itself.
-                    url = System.Net.Dns.GetHostEntry("localhost").HostName;
+                    hostName = System.Net.Dns.GetHostEntry("localhost").HostName;
                 }
                 catch (System.Exception ex)
                 {
                     EventLog.WriteEntry("Torritix Open Manage Systems Essentials", ex.ToString(), EventLogEntryType.Error);
                     try
                     {
-                        url = System.Net.Dns.GetHostEntry(GetIPv4Address()).HostName;
+                        hostName = System.Net.Dns.GetHostEntry(GetIPv4Address()).HostName;
                     }
                     catch (System.Exception exc)
                     {
                         EventLog.WriteEntry("Torritix Open Manage Systems Essentials", exc.ToString(), EventLogEntryType.Error);
-                        url = GetIPv4Address().ToString();
+                        hostName = GetIPv4Address().ToString();
                     }                    
                 }                
                 // The loop makes at most five checks and ends at the first success. It only sleeps
@@ -67,7 +67,7 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                     else
                         break;
                 }
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", url.ToString(), m_Settings.ConsolePort.ToString(), "DIS")) { UseShellExecute = true });
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", hostName.ToString(), m_Settings.ConsolePort.ToString(), "DIS")) { UseShellExecute = true });
                 
             }
             catch (System.Exception ex)
