@@ -67,7 +67,7 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                     else
                         break;
                 }
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", hostName.ToString(), m_Settings.ConsolePort.ToString(), "DIS")) { UseShellExecute = true });
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(string.Format("https://{0}:{1}/{2}", hostName, m_Settings.ConsolePort, "DIS")) { UseShellExecute = true });
                 
             }
             catch (System.Exception ex)
@@ -90,7 +90,7 @@ namespace Torritix.Services.Ph.Ome.PhomeLauncher
                 // false.
                 System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://127.0.0.1:9399/PhomePluginWCFService/Service?wsdl");
                 request.AllowAutoRedirect = false;
-                response = (System.Net.HttpWebResponse)request.GetResponse();
+                response = request.GetResponse();
                 if (((System.Net.HttpWebResponse)response).StatusCode != System.Net.HttpStatusCode.OK)
                     wasSuccess = false;
                 response.Close();
